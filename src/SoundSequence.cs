@@ -154,7 +154,7 @@ namespace SoundSequence
 
             // The engine must exist before the wave bank and the sound bank, since both are
             // created from it.
-            audio = new AudioEngine(@"Content\sounds\GameSounds.xgs");
+            audio = new AudioEngine(@"Content\Sounds\GameSounds.xgs");
             waves = new WaveBank(audio, @"Content\Sounds\Wave Bank.xwb");
             sounds = new SoundBank(audio, @"Content\Sounds\Sound Bank.xsb");
 
