@@ -69,7 +69,10 @@ sealed class RunningGame : IDisposable
         return (Color)sprite.GetType().GetField("DisplayColor").GetValue(sprite);
     }
 
-    /// <summary>The cues played since the game loaded its sound bank, oldest first.</summary>
+    /// <summary>
+    /// The cues played since the game loaded its sound bank, oldest first: the game never calls
+    /// AudioEngine.Update, which would drop the finished ones.
+    /// </summary>
     public string[] Cues
     {
         get
@@ -84,28 +87,27 @@ sealed class RunningGame : IDisposable
     public void Play(params string[] taps)
     {
         foreach (string tap in taps)
-        {
-            string[] words = tap.Split(' ');
-            Assert.True(VirtualGamePads.Tap(int.Parse(words[0]), words[1]));
-        }
+            Assert.True(VirtualGamePads.Tap(Pad(tap), Button(tap)));
     }
 
     /// <summary>Presses "pad button" and holds it until the game leaves the state it is in.</summary>
     public void PressUntilTheStateChanges(string tap)
     {
-        string[] words = tap.Split(' ');
         string before = State;
-        Assert.True(VirtualGamePads.Press(int.Parse(words[0]), words[1]));
+        Assert.True(VirtualGamePads.Press(Pad(tap), Button(tap)));
         WaitFor(() => State != before);
     }
 
     /// <summary>Lets go of "pad button" and waits as Tap does, so that the next press is a new one.</summary>
     public void Release(string tap)
     {
-        string[] words = tap.Split(' ');
-        VirtualGamePads.Release(int.Parse(words[0]), words[1]);
+        VirtualGamePads.Release(Pad(tap), Button(tap));
         Thread.Sleep(VirtualGamePads.HoldMilliseconds);
     }
+
+    static int Pad(string tap) { return int.Parse(tap.Split(' ')[0]); }
+
+    static string Button(string tap) { return tap.Split(' ')[1]; }
 
     public static void WaitFor(Func<bool> condition)
     {
