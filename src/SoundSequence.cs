@@ -78,16 +78,17 @@ namespace SoundSequence
         void SetupScreen(float overScanPercentage)
         {
             // Setup screen Dimensions
+            graphics.PreferredBackBufferWidth = (int)800;
+            graphics.PreferredBackBufferHeight = (int)600;
+            // The device already exists here, so the new size takes effect only once applied.
+            graphics.ApplyChanges();
+
             ScreenXmin = (graphics.GraphicsDevice.Viewport.TitleSafeArea.Left) + 150;
             // The play area is the title-safe area inset by 150 pixels on each side. The pictures
             // and the text are all placed relative to these four values.
             ScreenYmin = (graphics.GraphicsDevice.Viewport.TitleSafeArea.Top) + 150;
             ScreenXmax = (graphics.GraphicsDevice.Viewport.TitleSafeArea.Right) - 150;
             ScreenYmax = (graphics.GraphicsDevice.Viewport.TitleSafeArea.Bottom) - 150;
-
-            graphics.PreferredBackBufferWidth = (int)800;
-            graphics.PreferredBackBufferHeight = (int)600;
-
         }
             
         protected override void Initialize()

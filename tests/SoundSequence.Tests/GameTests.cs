@@ -16,6 +16,8 @@ public class GameTests
         Assert.NotNull(game.Field("sounds"));
         Assert.Equal(MediaState.Playing, MediaPlayer.State);
         Assert.Same(game.Field("soundtrack"), MediaPlayer.Queue.ActiveSong);
+        Assert.Equal(new Point(800, 600), game.Game.Window.ClientBounds.Size);
+        Assert.Equal(450f, game.Field("ScreenYmax"));
         Assert.Equal("Player1End", game.State);
         Assert.Empty(game.Sequence);
     }
