@@ -78,8 +78,8 @@ namespace SoundSequence
         void SetupScreen(float overScanPercentage)
         {
             // Setup screen Dimensions
-            graphics.PreferredBackBufferWidth = (int)800;
-            graphics.PreferredBackBufferHeight = (int)600;
+            graphics.PreferredBackBufferWidth = 800;
+            graphics.PreferredBackBufferHeight = 600;
             // The device already exists here, so the new size takes effect only once applied.
             graphics.ApplyChanges();
 
@@ -107,13 +107,13 @@ namespace SoundSequence
             animals[0].y = ScreenYmin - scaledSizeY / 2;
 
             animals[1].x = ScreenXmax - scaledSizeX / 2;
-            animals[1].y = ((ScreenYmax + ScreenYmin) / 2) - scaledSizeY / 2;;
+            animals[1].y = ((ScreenYmax + ScreenYmin) / 2) - scaledSizeY / 2;
 
             animals[2].x = ((ScreenXmax + ScreenXmin) / 2) - scaledSizeX / 2;
-            animals[2].y = ScreenYmax - scaledSizeY / 2;;
+            animals[2].y = ScreenYmax - scaledSizeY / 2;
 
             animals[3].x = ScreenXmin - scaledSizeX / 2;
-            animals[3].y = ((ScreenYmax + ScreenYmin) / 2) - scaledSizeY / 2;;
+            animals[3].y = ((ScreenYmax + ScreenYmin) / 2) - scaledSizeY / 2;
 
 
             // These strings are passed to PlayCue, so they must match cue names in the loaded
