@@ -587,9 +587,9 @@ namespace SoundSequence
         {
             Random rng = new Random();
 
-            // Next(4) returns 0 to 3, so each value maps to one of the four buttons and the
-            // default branch is never reached.
-            switch (rng.Next(4))
+            // Next(numAnimals) returns 0 to 3, so each value maps to one of the four buttons and
+            // the default branch is never reached.
+            switch (rng.Next(numAnimals))
             {
                 case 0: // Cat
                     PadSequence.Add(Pad_Press.Up);
