@@ -45,7 +45,7 @@ namespace SoundSequence
             public int counter;
             public bool hit;
 
-            public string sound_que;
+            public string sound_cue;
         }
 
         enum Game_State
@@ -118,10 +118,10 @@ namespace SoundSequence
 
             // These strings are passed to PlayCue, so they must match cue names in the loaded
             // sound bank.
-            animals[0].sound_que = "cat";
-            animals[1].sound_que = "cow";
-            animals[2].sound_que = "frog";
-            animals[3].sound_que = "parrot";
+            animals[0].sound_cue = "cat";
+            animals[1].sound_cue = "cow";
+            animals[2].sound_cue = "frog";
+            animals[3].sound_cue = "parrot";
            
             for (int i= 0; i < numAnimals; i++)
             {
@@ -233,26 +233,26 @@ namespace SoundSequence
                         animals[0].hit = true;
                         animals[0].counter = 30;
                         animals[0].DisplayColor = Color.Green;
-                        sounds.PlayCue(animals[0].sound_que);
+                        sounds.PlayCue(animals[0].sound_cue);
 
                         break;
                     case Pad_Press.Right:
                         animals[1].hit = true;
                         animals[1].counter = 30;
                         animals[1].DisplayColor = Color.Green;
-                        sounds.PlayCue(animals[1].sound_que);
+                        sounds.PlayCue(animals[1].sound_cue);
                         break;
                     case Pad_Press.Down:
                         animals[2].hit = true;
                         animals[2].counter = 30;
                         animals[2].DisplayColor = Color.Green;
-                        sounds.PlayCue(animals[2].sound_que);
+                        sounds.PlayCue(animals[2].sound_cue);
                         break;
                     case Pad_Press.Left:
                         animals[3].hit = true;
                         animals[3].counter = 30;
                         animals[3].DisplayColor = Color.Green;
-                        sounds.PlayCue(animals[3].sound_que);
+                        sounds.PlayCue(animals[3].sound_cue);
                         break;
                     default:
                         break;
@@ -335,25 +335,25 @@ namespace SoundSequence
                             animals[0].hit = true;
                             animals[0].counter = 20;
                             animals[0].DisplayColor = Color.Blue;
-                            sounds.PlayCue(animals[0].sound_que);
+                            sounds.PlayCue(animals[0].sound_cue);
                             break;
                         case Pad_Press.Right:
                             animals[1].hit = true;
                             animals[1].counter = 20;
                             animals[1].DisplayColor = Color.Blue;
-                            sounds.PlayCue(animals[1].sound_que);
+                            sounds.PlayCue(animals[1].sound_cue);
                             break;
                         case Pad_Press.Down:
                             animals[2].hit = true;
                             animals[2].counter = 20;
                             animals[2].DisplayColor = Color.Blue;
-                            sounds.PlayCue(animals[2].sound_que);
+                            sounds.PlayCue(animals[2].sound_cue);
                             break;
                         case Pad_Press.Left:
                             animals[3].hit = true;
                             animals[3].counter = 20;
                             animals[3].DisplayColor = Color.Blue;
-                            sounds.PlayCue(animals[3].sound_que);
+                            sounds.PlayCue(animals[3].sound_cue);
                             break;
                         default:
                             break;
