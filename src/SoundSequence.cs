@@ -519,12 +519,12 @@ namespace SoundSequence
             {
                 Vector2 ShadowStringPos;
                 Color shadowColor = new Color(0, 0, 0, 20);
-                string winner;
+                string player;
 
-                if (GameState == Game_State.Player1Turn) winner = "Player 1";
-                else winner = "Player 2";
+                if (GameState == Game_State.Player1Turn) player = "Player 1";
+                else player = "Player 2";
 
-                string shadowString = winner + " is up!";
+                string shadowString = player + " is up!";
 
                 // The turn banner is centred horizontally on its measured width. The shadow loops
                 // below then shift it 15 pixels down and right.
@@ -554,20 +554,20 @@ namespace SoundSequence
                 spriteBatch.DrawString(font, shadowString, ShadowStringPos, Color.White);
             }
             
-            Vector2 QuitPos;
+            Vector2 FooterPos;
             // The footer sits 50 pixels below the play area. The left text starts 125 pixels left
             // of ScreenXmin, and the right text is right-aligned to 125 pixels past ScreenXmax
             // using its measured width.
-            QuitPos = new Vector2(
+            FooterPos = new Vector2(
                 ScreenXmin - 125, ScreenYmax + 50
                 );
-            spriteBatch.DrawString(font2, "Sound Sequence Example Game", QuitPos, Color.Silver);
+            spriteBatch.DrawString(font2, "Sound Sequence Example Game", FooterPos, Color.Silver);
 
-            QuitPos = new Vector2(
+            FooterPos = new Vector2(
                 ScreenXmax + 125 - font2.MeasureString("By GARSADEX").X, ScreenYmax + 50
                 );
 
-            spriteBatch.DrawString(font2, "By GARSADEX", QuitPos, Color.Silver);
+            spriteBatch.DrawString(font2, "By GARSADEX", FooterPos, Color.Silver);
 
 
 
