@@ -20,9 +20,6 @@ namespace SoundSequence
         float ScreenXmax;
         float ScreenYmin;
         float ScreenYmax;
-        /// <summary>
-        /// These fields are static so that the static PlaySoundTrack method can reach the song.
-        /// </summary>
         static AudioEngine audio;
         static WaveBank waves;
         static SoundBank sounds;
@@ -68,6 +65,9 @@ namespace SoundSequence
         int scaledSizeX = 100;
         int scaledSizeY = 100;
 
+        /// <summary>
+        /// This field is static so that the static PlaySoundTrack method can reach the song.
+        /// </summary>
         static Song soundtrack;
         public SoundSequence()
         {
